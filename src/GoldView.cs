@@ -28,6 +28,6 @@ public class GoldView : MonoBehaviour
         // _format receives the amount as {0}. For example, "{0} g" with 25 shows "25 g".
         _goldText.text = string.Format(_format, amount);
 
-        _goldText.transform.DoScalePop(punchScale: 1.3f, duration: 0.07f);
+        _goldText.transform.DoScalePop(scaleMult: 1.3f, inTime: 0.07f);
     }
 }

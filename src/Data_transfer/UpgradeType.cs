@@ -1,6 +1,3 @@
-using _Scripts.Player.Upgrade;
-using _Scripts.Scriptable_Objects.Stats;
-using _Scripts.UI.Overlays;
 using UnityEngine;
 
 namespace Data_transfer

@@ -1,11 +1,6 @@
 using _Scripts.Managers;
-using _Scripts.Scriptable_Objects;
 using _Scripts.Scriptable_Objects.Configs;
 using _Scripts.UI;
-using _Scripts.UI.HUD;
-using _Scripts.UI.Overlays;
-using _Scripts.UI.Windows;
-using Scriptable_Objects.Test;
 using Unity.Cinemachine;
 using UnityEngine;
 using VContainer;
