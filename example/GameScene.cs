@@ -40,7 +40,7 @@ public class GameScene
     public static void Register() => UnityEngine.SceneManagement.SceneManager.AddScene(0, () => Current = new GameScene().Build());
 
     /// <summary>Sets a serialized field, private or an auto-property's backing field, as the deserializer would.</summary>
-    static T Set<T>(T target, string field, object value)
+    public static T Set<T>(T target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
         {
