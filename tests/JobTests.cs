@@ -94,4 +94,126 @@ public class JobTests
         Assert.True(block.gameObject.activeSelf);
         Assert.Equal(1f, block.GetComponent<SpriteRenderer>().color.r);
     }
+
+    [Fact]
+    public void Job05_RockIsMadeAroundTheDrillWithStationBandsAndACoreChamber()
+    {
+        var scene = Play.Start();
+        Assert.Equal(31 * 20, Play.Blocks().Length);
+        Assert.DoesNotContain(Play.Blocks(), b => b.transform.position.y > 0f);
+        Assert.NotNull(GameObject.Find("StationModule"));
+        scene.Drill.transform.position = new Vector3(0f, -40f);
+        Host.Frames(2);
+        Assert.DoesNotContain(Play.Blocks(), b => b.transform.position.y is -20f or -21f or -40f or -41f);
+        Assert.Contains(Play.Blocks(), b => b.transform.position.y is -19f or -22f);
+        Assert.NotNull(GameObject.Find("Elevator"));
+
+        scene.Drill.transform.position = new Vector3(0f, -95f);
+        Host.Frames(2);
+        var core = GameObject.Find("EarthCore");
+        Assert.Equal(new Vector3(0f, -121f), core.transform.position);
+        Assert.DoesNotContain(Play.Blocks(), b => b.transform.position.x * b.transform.position.x + (b.transform.position.y + 121f) * (b.transform.position.y + 121f) <= 625f);
+        Assert.Contains(Play.Blocks(), b => b.transform.position.y < -96f);
+        scene.Drill.transform.position = new Vector3(0f, -96f);
+        Host.Frames(2);
+        Assert.Single(Play.Blocks()[0].transform.parent.gameObject.GetComponentsInChildren<EarthCore>());
+    }
+
+    [Fact]
+    public void Job06_DepthOnlyRisesAndMovesTheBarAndBackground()
+    {
+        var scene = Play.Start();
+        scene.Drill.transform.position = new Vector3(0f, -40f);
+        Host.Frames(1);
+        Assert.Equal(41, scene.Depth.CurrentDepth);
+        Assert.Equal(0.41f, scene.DepthSlider.value, 3);
+        Host.Frames(150);
+        var expected = Color.Lerp(new Color(0.35f, 0.25f, 0.15f), new Color(0.45f, 0.15f, 0.05f), 0.82f);
+        Assert.Equal(expected.r, scene.Camera.backgroundColor.r, 2);
+        scene.Drill.transform.position = new Vector3(0f, -10f);
+        Host.Frames(2);
+        Assert.Equal(41, scene.Depth.CurrentDepth);
+    }
+
+    [Fact]
+    public void Job07_OreAddsGoldWithSoundAndPop()
+    {
+        var scene = Play.Start();
+        Play.PlaceBlock(scene, new Vector3(500f, 998f), 1, Play.Resource(scene, 0)).TakeDamage(1, Vector2.zero, Vector2.up);
+        Assert.Equal("5 g", scene.GoldText.text);
+        Assert.True(Play.Heard("GoldAdd"));
+        Host.Frames(4);
+        Assert.True(scene.GoldText.transform.localScale.x > 1.1f);
+        Host.Frames(40);
+        Assert.Equal(1f, scene.GoldText.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void Job08_SparkDrainsFillsFromCrystalsAndGoingOutEndsTheRun()
+    {
+        var scene = Play.Begin();
+        Play.ToOpenSpace(scene);
+        float before = scene.SparkSlider.value;
+        Host.Frames(60);
+        Assert.Equal(before - 0.04f, scene.SparkSlider.value, 2);
+        scene.Spark.Consume(50f);
+        Play.PlaceBlock(scene, new Vector3(600f, 998f), 1, Play.Resource(scene, 1)).TakeDamage(1, Vector2.zero, Vector2.up);
+        Assert.True(Play.Heard("SparkAdd"));
+        Host.Frames(2);
+        Assert.True(scene.SparkSlider.value < Play.Get<float>(scene.Spark, "_targetCharge") / 100f - 0.05f);
+        Host.Frames(60);
+        Assert.Equal(Play.Get<float>(scene.Spark, "_targetCharge") / 100f, scene.SparkSlider.value, 3);
+
+        AudioSource.Heard.Clear();
+        scene.Spark.Consume(1000f);
+        Host.Frames(40);
+        Assert.True(Play.Shown(scene.DefeatPanel));
+        var parked = scene.Drill.transform.position;
+        Host.Frames(30, "d");
+        Assert.Equal(parked, scene.Drill.transform.position);
+        scene.Spark.RestoreFullCharge();
+        scene.Spark.Consume(1000f);
+        Host.Frames(40);
+        Assert.Single(AudioSource.Heard, "WindowOpen");
+    }
+
+    [Fact]
+    public void Job09_TheDrillDocksAtAStationAndProceedReleasesIt()
+    {
+        var scene = Play.ToFirstStation();
+        var elevator = GameObject.Find("Elevator");
+        Host.Frames(60);
+        Assert.Equal(elevator.transform.position + new Vector3(0f, 0.6f), scene.Drill.transform.position);
+        Assert.Equal(1f, scene.SparkSlider.value);
+        Assert.Equal(scene.GoldText.text, scene.StationGold.text + " g");
+        Assert.Equal(elevator.transform.position.y, elevator.GetComponent<LineRenderer>().positions[1].y);
+        Assert.True(Host.Click("ProceedButton"));
+        Host.Frames(40);
+        Assert.False(Play.Shown(scene.StationPanel));
+        Assert.False(elevator.GetComponent<BoxCollider2D>().enabled);
+        Assert.True(scene.Drill.transform.position.y < elevator.transform.position.y + 0.5f);
+    }
+
+    [Fact]
+    public void Job10_UpgradesBoughtAtAStationApply()
+    {
+        var scene = Play.ToFirstStation();
+        scene.Resolve<CurrencyService>().AddGold(200);
+        var mobility = scene.Cards.Single(c => c.Type == UpgradeType.Mobility);
+        for (int i = 0; i < 3; i++) Assert.True(Host.Click("BuyMobility"));
+        Assert.Equal("MAX", Play.Get<TMPro.TextMeshProUGUI>(mobility, "_costText").text);
+        Assert.False(Host.Click("BuyMobility") && mobility.GetComponentsInChildren<Button>()[0].interactable);
+        Assert.True(Host.Click("BuyDrillingPower"));
+        Assert.True(Host.Click("BuySparkCapacity"));
+        Assert.Equal(125f, Play.Get<float>(scene.Spark, "_targetCharge"));
+        Assert.True(Host.Click("ProceedButton"));
+        Host.Frames(40);
+        Play.ToOpenSpace(scene);
+        Host.Frames(2);
+        Assert.Equal(new Vector2(0f, -13f), Play.Velocity(scene));
+        var block = Play.PlaceBlock(scene, new Vector3(500f, 997f), 3);
+        AudioSource.Heard.Clear();
+        Play.Until(() => Play.Heard("BlockHit"));
+        Assert.Equal(1f, block.GetComponent<SpriteRenderer>().color.r, 3);
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using _Scripts.UI;
 using UnityEngine;
 using Xunit;
 
@@ -21,12 +22,27 @@ static class Play
     public static GameScene Begin(int seed = 1)
     {
         var scene = Start(seed);
+        Briefing();
+        return scene;
+    }
+
+    public static void Briefing()
+    {
         for (int i = 0; i < 3; i++)
         {
             Assert.True(Host.Click("BriefingButton"));
             Host.Frames(40);
         }
         AudioSource.Heard.Clear();
+    }
+
+    public static bool Shown(SlidingPanelView panel) => panel.gameObject.activeInHierarchy && panel.GetComponent<CanvasGroup>().alpha > 0f;
+
+    /// <summary>Drills from the start until the first station's panel is open.</summary>
+    public static GameScene ToFirstStation()
+    {
+        var scene = Begin();
+        Until(() => Shown(scene.StationPanel));
         return scene;
     }
 
