@@ -216,4 +216,126 @@ public class JobTests
         Play.Until(() => Play.Heard("BlockHit"));
         Assert.Equal(1f, block.GetComponent<SpriteRenderer>().color.r, 3);
     }
+
+    [Fact]
+    public void Job11_StrikingTheCoreShowsTheVictoryTexts()
+    {
+        var scene = Play.Begin();
+        float flash = 0f;
+        Play.Until(() =>
+        {
+            if (Play.Shown(scene.StationPanel)) Host.Click("ProceedButton");
+            flash = Mathf.Max(flash, scene.Flash.alpha);
+            return Play.Shown(scene.VictoryPanel);
+        }, 12000);
+        Assert.Matches(@"^// time: \d\d:\d\d$", scene.VictoryTime.text);
+        Assert.Equal($"// blocks broken: {scene.Resolve<RunTimer>().DestroyedBlocksCount}", scene.VictoryBlocks.text);
+        Assert.True(scene.Resolve<RunTimer>().DestroyedBlocksCount > 50);
+        Assert.True(flash > 0.5f);
+        Assert.Equal(new Color(1f, 0.85f, 0.5f), scene.Camera.backgroundColor);
+        var core = GameObject.Find("EarthCore");
+        Assert.Equal(4.5f, core.GetComponent<UnityEngine.Rendering.Universal.Light2D>().intensity, 3);
+        Assert.Equal(20, core.GetComponentsInChildren<Unity.Cinemachine.CinemachineCamera>()[0].Priority);
+        Assert.Equal(-100f + 1.5f, scene.Drill.transform.position.y, 3);
+        float elapsed = scene.Resolve<RunTimer>().ElapsedSeconds;
+        Host.Frames(60);
+        Assert.Equal(elapsed, scene.Resolve<RunTimer>().ElapsedSeconds);
+    }
+
+    [Fact]
+    public void Job12_RestartReloadsAFreshSceneWithoutDoubledEvents()
+    {
+        var scene = Play.Begin();
+        Host.Press("r");
+        Host.Frames(10);
+        Assert.True(scene.Cover.alpha > 0.2f);
+        Play.Until(() => GameScene.Current != scene, 60);
+        var fresh = GameScene.Current;
+        Host.Frames(40);
+        Assert.Equal(("0 g", 0f), (fresh.GoldText.text, fresh.Cover.alpha));
+        Assert.True(Play.Shown(fresh.BriefingPanel));
+        Play.Briefing();
+        Host.Frames(1);
+        fresh.Spark.Consume(1000f);
+        Host.Frames(40);
+        Assert.True(Host.Click("DefeatRestart"));
+        Play.Until(() => GameScene.Current != fresh, 60);
+        Host.Frames(1);
+        AudioSource.Heard.Clear();
+        Play.Briefing();
+        Assert.DoesNotContain("Wind", AudioSource.Heard);
+        Host.Frames(1);
+        Assert.Equal(2, GameScene.Current.Ambience.Count(a => a.isPlaying));
+    }
+
+    [Fact]
+    public void Job13_ButtonsAndPanelsGiveFeedback()
+    {
+        var scene = Play.Start();
+        var button = GameObject.Find("BriefingButton");
+        var backdrop = GameObject.Find("BriefingBackdrop").GetComponent<CanvasGroup>();
+        Assert.True(((RectTransform)scene.BriefingPanel.transform).anchoredPosition.y < -500f);
+        Host.Frames(40);
+        Assert.Equal(Vector2.zero, ((RectTransform)scene.BriefingPanel.transform).anchoredPosition);
+        Assert.Equal(0.75f, backdrop.alpha, 3);
+        var data = new PointerEventData();
+        button.GetComponent<IPointerEnterHandler>().OnPointerEnter(data);
+        Host.Frames(10);
+        Assert.Equal(1.06f, button.transform.localScale.x, 3);
+        button.GetComponent<IPointerDownHandler>().OnPointerDown(data);
+        Host.Frames(10);
+        Assert.Equal(0.94f, button.transform.localScale.x, 3);
+        Assert.True(Host.Click("BriefingButton"));
+        Assert.True(Play.Heard("ButtonClick"));
+        Host.Frames(10);
+        Assert.Equal(1f, button.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void Job14_SoundsPlayEveryLayerInTheWorldOrFlat()
+    {
+        var scene = Play.Start();
+        var sfx = scene.Resolve<SfxPlayer>();
+        var sources = Play.Get<System.Collections.Generic.List<AudioSource>>(sfx, "_sources");
+        sfx.Play("BlockHit", new Vector3(3f, -4f));
+        var hit = sources.Single(s => s.clip.name == "BlockHit" && s.isPlaying);
+        Assert.Equal((1f, new Vector3(3f, -4f), 0.8f), (hit.spatialBlend, hit.transform.position, hit.volume));
+        sfx.Play("ButtonClick", 0.5f);
+        var click = sources.Single(s => s.clip.name == "ButtonClick" && s.isPlaying);
+        Assert.Equal((0f, 0.4f), (click.spatialBlend, click.volume));
+        Host.Frames(20);
+        int count = sources.Count;
+        sfx.Play("GoldAdd");
+        Assert.Equal(count, sources.Count);
+        AudioSource.Heard.Clear();
+        sfx.Play("NoSuchSound");
+        Assert.Empty(AudioSource.Heard);
+    }
+
+    [Fact]
+    public void Job15_LegsStepInTurnAndGripTheRock()
+    {
+        var scene = Play.Begin();
+        var legs = scene.Drill.GetComponentsInChildren<ProceduralLeg>();
+        for (int i = 0; i < 120; i++)
+        {
+            Host.Frames(1);
+            Assert.False(legs.All(l => l.isMoving));
+        }
+        Assert.True(Play.Heard("LegStep") && Play.Heard("LegMove"));
+        var foot = Play.Get<Transform>(legs[0], "_ikTarget").position;
+        Assert.Contains(Play.Blocks(), b => (b.GetComponent<BoxCollider2D>().ClosestPoint(foot) - (Vector2)foot).magnitude < 0.01f);
+    }
+
+    [Fact]
+    public void Job16_AShakeSendsAnImpulseOfThePresetsStrength()
+    {
+        var scene = Play.Start();
+        var preset = ScriptableObject.CreateInstance<CameraShakePreset>();
+        GameScene.Set(GameScene.Set(preset, "Duration", 0.3f), "Strength", 2f);
+        scene.Impulses.Impulses.Clear();
+        scene.Resolve<CameraShaker>().DoShake(preset);
+        var impulse = scene.Impulses.Impulses.Single();
+        Assert.Equal((2f, 0.3f), ((float)System.Math.Round(impulse.velocity.magnitude, 3), impulse.duration));
+    }
 }
