@@ -58,7 +58,7 @@ public class JobTests
         Assert.Equal(90f, Play.Get<Transform>(scene.Drill, "_visualRoot").localEulerAngles.z, 0);
         Host.Frames(20, "left");
         Assert.Equal(270f, Play.Get<Transform>(scene.Drill, "_visualRoot").localEulerAngles.z, 0);
-        Host.Frames(2, "w");
+        Host.Frames(3, "w");
         Assert.Equal(new Vector2(0f, -8f * 0.35f), Play.Velocity(scene));
 
         var block = Play.PlaceBlock(scene, new Vector3(500f, 998f), 3);
