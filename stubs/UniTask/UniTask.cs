@@ -108,23 +108,29 @@ namespace Cysharp.Threading.Tasks
             awaiter.UnsafeOnCompleted((_promise.machine ??= machine).MoveNext);
     }
 
+    /// <summary>Runs like the UniTask builder; its exceptions are always logged.</summary>
     public struct AsyncUniTaskVoidMethodBuilder
     {
-        Promise _promise;
-        public static AsyncUniTaskVoidMethodBuilder Create() => new() { _promise = new Promise { forgotten = true } };
+        AsyncUniTaskMethodBuilder _inner;
+
+        public static AsyncUniTaskVoidMethodBuilder Create()
+        {
+            var builder = new AsyncUniTaskVoidMethodBuilder { _inner = AsyncUniTaskMethodBuilder.Create() };
+            builder._inner.Task.promise.forgotten = true;
+            return builder;
+        }
+
         public UniTaskVoid Task => default;
         public void Start<TMachine>(ref TMachine machine) where TMachine : IAsyncStateMachine => machine.MoveNext();
         public void SetStateMachine(IAsyncStateMachine machine) { }
-        public void SetResult() => _promise.Complete();
-        public void SetException(Exception e) => _promise.Complete(e);
+        public void SetResult() => _inner.SetResult();
+        public void SetException(Exception e) => _inner.SetException(e);
 
         public void AwaitOnCompleted<TAwaiter, TMachine>(ref TAwaiter awaiter, ref TMachine machine)
-            where TAwaiter : INotifyCompletion where TMachine : IAsyncStateMachine =>
-            awaiter.OnCompleted((_promise.machine ??= machine).MoveNext);
+            where TAwaiter : INotifyCompletion where TMachine : IAsyncStateMachine => _inner.AwaitOnCompleted(ref awaiter, ref machine);
 
         public void AwaitUnsafeOnCompleted<TAwaiter, TMachine>(ref TAwaiter awaiter, ref TMachine machine)
-            where TAwaiter : ICriticalNotifyCompletion where TMachine : IAsyncStateMachine =>
-            awaiter.UnsafeOnCompleted((_promise.machine ??= machine).MoveNext);
+            where TAwaiter : ICriticalNotifyCompletion where TMachine : IAsyncStateMachine => _inner.AwaitUnsafeOnCompleted(ref awaiter, ref machine);
     }
 
     public static class DOTweenAsyncExtensions
