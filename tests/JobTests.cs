@@ -77,11 +77,11 @@ public class JobTests
         var block = Play.PlaceBlock(scene, new Vector3(500f, 998f), 3);
         var color = block.GetComponent<SpriteRenderer>();
         Assert.Equal(0.82f * 0.82f, color.color.r, 3);
-        block.TakeDamage(1, new Vector2(500f, 998.5f), Vector2.up);
+        block.TakeDamage(1, new Vector2(500f, 998.5f), Vector2.down);
         Assert.Equal(0.82f, color.color.r, 3);
         var hit = GameObject.Find("HitParticles").GetComponent<ParticleSystem>();
         Assert.Equal(Mathf.Clamp01(0.55f - 0.15f), hit.startColor.colorMin.r, 2);
-        block.TakeDamage(5, Vector2.zero, Vector2.up);
+        block.TakeDamage(5, Vector2.zero, Vector2.down);
         Assert.False(block.gameObject.activeSelf);
         Assert.True(Play.Heard("BlockBreak"));
         Assert.Contains(scene.Impulses.Impulses, i => System.Math.Abs(i.velocity.magnitude - 0.4f) < 1e-3f);
@@ -90,7 +90,7 @@ public class JobTests
         GameScene.Set(hard, "IsIndestructible", true);
         block = Play.PlaceBlock(scene, new Vector3(510f, 998f), 3);
         block.Initialize(hard, 3);
-        block.TakeDamage(5, Vector2.zero, Vector2.up);
+        block.TakeDamage(5, Vector2.zero, Vector2.down);
         Assert.True(block.gameObject.activeSelf);
         Assert.Equal(1f, block.GetComponent<SpriteRenderer>().color.r);
     }
@@ -139,7 +139,7 @@ public class JobTests
     public void Job07_OreAddsGoldWithSoundAndPop()
     {
         var scene = Play.Start();
-        Play.PlaceBlock(scene, new Vector3(500f, 998f), 1, Play.Resource(scene, 0)).TakeDamage(1, Vector2.zero, Vector2.up);
+        Play.PlaceBlock(scene, new Vector3(500f, 998f), 1, Play.Resource(scene, 0)).TakeDamage(1, Vector2.zero, Vector2.down);
         Assert.Equal("5 g", scene.GoldText.text);
         Assert.True(Play.Heard("GoldAdd"));
         Host.Frames(4);
@@ -157,7 +157,7 @@ public class JobTests
         Host.Frames(60);
         Assert.Equal(before - 0.04f, scene.SparkSlider.value, 2);
         scene.Spark.Consume(50f);
-        Play.PlaceBlock(scene, new Vector3(600f, 998f), 1, Play.Resource(scene, 1)).TakeDamage(1, Vector2.zero, Vector2.up);
+        Play.PlaceBlock(scene, new Vector3(600f, 998f), 1, Play.Resource(scene, 1)).TakeDamage(1, Vector2.zero, Vector2.down);
         Assert.True(Play.Heard("SparkAdd"));
         Host.Frames(2);
         Assert.True(scene.SparkSlider.value < Play.Get<float>(scene.Spark, "_targetCharge") / 100f - 0.05f);

@@ -81,7 +81,7 @@ public class RuleTests
     {
         var scene = Play.Start();
         var timer = scene.Resolve<RunTimer>();
-        Play.PlaceBlock(scene, new Vector3(500f, 998f), 1).TakeDamage(1, Vector2.zero, Vector2.up);
+        Play.PlaceBlock(scene, new Vector3(500f, 998f), 1).TakeDamage(1, Vector2.zero, Vector2.down);
         Assert.Equal(1, timer.DestroyedBlocksCount);
         Play.Call(timer, "StopTimer");
         Assert.Equal("00:00", timer.GetFormattedTime());
@@ -118,7 +118,7 @@ public class RuleTests
         Assert.All(Play.Blocks(), b => Assert.Equal((0.6724f, crystal), ((float)Math.Round(b.GetComponent<SpriteRenderer>().color.r, 4), b.Resource)));
         var block = Play.Blocks()[0];
         int made = block.transform.parent.GetComponentsInChildren<Block>(true).Length;
-        block.TakeDamage(9, Vector2.zero, Vector2.up);
+        block.TakeDamage(9, Vector2.zero, Vector2.down);
         Assert.False(block.gameObject.activeSelf);
         scene.Drill.transform.position = new Vector3(0f, -10f);
         Host.Frames(1);

@@ -6,7 +6,7 @@ namespace UnityEngine.InputSystem
 {
     public class Keyboard
     {
-        public static readonly string[] KeyNames = { "a", "d", "w", "left", "right", "up", "enter", "space", "r" };
+        static readonly string[] KeyNames = { "a", "d", "w", "left", "right", "up", "enter", "space", "r" };
         public static Keyboard current { get; } = new();
         readonly Dictionary<string, KeyControl> _keys = new();
 

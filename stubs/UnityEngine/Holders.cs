@@ -36,9 +36,8 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public MinMaxGradient startColor;
-        public bool isPlaying { get; private set; }
         public MainModule main => new(this);
-        public void Play() => isPlaying = true;
+        public void Play() { }
 
         public struct MainModule
         {

@@ -9,7 +9,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) => (this.x, this.y) = (x, y);
         public static Vector2 zero => new(0f, 0f);
-        public static Vector2 up => new(0f, 1f);
         public static Vector2 down => new(0f, -1f);
         public float magnitude => MathF.Sqrt(x * x + y * y);
         public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
@@ -141,7 +140,6 @@ namespace UnityEngine
         public const float PI = MathF.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public static float Abs(float f) => Math.Abs(f);
         public static float Max(float a, float b) => Math.Max(a, b);
-        public static float Min(float a, float b) => Math.Min(a, b);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
@@ -222,7 +220,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
         public static Color white => new(1f, 1f, 1f);
-        public static Color black => new(0f, 0f, 0f);
         public static Color gray => new(0.5f, 0.5f, 0.5f);
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
@@ -316,8 +313,6 @@ namespace UnityEngine
     public struct Bounds
     {
         public Vector3 min, max;
-        public Vector3 center => (min + max) * 0.5f;
-        public Vector3 size => max - min;
 
         public void Encapsulate(Vector3 point)
         {

@@ -53,7 +53,6 @@ namespace UnityEngine
                 if (type != typeof(RectTransform)) AddComponent(type);
         }
 
-        public GameObject gameObject => this;
         public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -192,7 +191,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message, Object context = null) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }
 }

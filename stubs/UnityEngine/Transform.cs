@@ -46,11 +46,7 @@ namespace UnityEngine
             set => localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value.x, value.y, value.z);
-        }
+        public Vector3 localEulerAngles => localRotation.eulerAngles;
 
         public Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 

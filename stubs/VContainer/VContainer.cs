@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace VContainer
 {
-    public enum Lifetime { Transient, Singleton, Scoped }
+    public enum Lifetime { Singleton }
 
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method)]
     public sealed class InjectAttribute : Attribute { }
@@ -25,11 +25,10 @@ namespace VContainer
     {
         internal readonly Type implementation;
         internal readonly object instance;
-        internal readonly Lifetime lifetime;
         internal readonly List<Type> serviceTypes = new();
 
-        internal RegistrationBuilder(Type implementation, object instance, Lifetime lifetime) =>
-            (this.implementation, this.instance, this.lifetime) = (implementation, instance, lifetime);
+        internal RegistrationBuilder(Type implementation, object instance) =>
+            (this.implementation, this.instance) = (implementation, instance);
 
         public RegistrationBuilder AsSelf()
         {
@@ -62,10 +61,10 @@ namespace VContainer
             return r;
         }
 
-        public RegistrationBuilder Register<T>(Lifetime lifetime) => Add(new(typeof(T), null, lifetime), typeof(T));
-        public RegistrationBuilder RegisterInstance<T>(T instance) => Add(new(instance.GetType(), instance, Lifetime.Singleton), typeof(T));
-        public RegistrationBuilder RegisterComponent<T>(T component) => Add(new(component.GetType(), component, Lifetime.Singleton), typeof(T));
-        public RegistrationBuilder RegisterEntryPoint<T>(Lifetime lifetime) => Add(new(typeof(T), null, lifetime), null).AsImplementedInterfaces();
+        public RegistrationBuilder Register<T>(Lifetime lifetime) => Add(new(typeof(T), null), typeof(T));
+        public RegistrationBuilder RegisterInstance<T>(T instance) => Add(new(instance.GetType(), instance), typeof(T));
+        public RegistrationBuilder RegisterComponent<T>(T component) => Add(new(component.GetType(), component), typeof(T));
+        public RegistrationBuilder RegisterEntryPoint<T>(Lifetime lifetime) => Add(new(typeof(T), null), null).AsImplementedInterfaces();
     }
 
     internal sealed class Container : IObjectResolver
@@ -95,11 +94,11 @@ namespace VContainer
         internal object Get(RegistrationBuilder r)
         {
             if (r.instance != null) return r.instance;
-            if (r.lifetime != Lifetime.Transient && _singletons.TryGetValue(r, out var existing)) return existing;
+            if (_singletons.TryGetValue(r, out var existing)) return existing;
             var ctors = r.implementation.GetConstructors();
             var ctor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute))) ?? ctors.OrderByDescending(c => c.GetParameters().Length).First();
             var instance = ctor.Invoke(ctor.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
-            if (r.lifetime != Lifetime.Transient) _singletons[r] = instance;
+            _singletons[r] = instance;
             created.Add(instance);
             Inject(instance);
             return instance;
