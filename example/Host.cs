@@ -55,7 +55,7 @@ public static class Host
         return true;
     }
 
-    static bool Shown(SlidingPanelView panel) =>
+    public static bool Shown(SlidingPanelView panel) =>
         panel.gameObject.activeInHierarchy && panel.GetComponent<CanvasGroup>().alpha > 0f;
 
     static string Counted(IEnumerable<string> items) =>

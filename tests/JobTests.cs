@@ -167,7 +167,7 @@ public class JobTests
         AudioSource.Heard.Clear();
         scene.Spark.Consume(1000f);
         Host.Frames(40);
-        Assert.True(Play.Shown(scene.DefeatPanel));
+        Assert.True(Host.Shown(scene.DefeatPanel));
         var parked = scene.Drill.transform.position;
         Host.Frames(30, "d");
         Assert.Equal(parked, scene.Drill.transform.position);
@@ -189,7 +189,7 @@ public class JobTests
         Assert.Equal(elevator.transform.position.y, elevator.GetComponent<LineRenderer>().positions[1].y);
         Assert.True(Host.Click("ProceedButton"));
         Host.Frames(40);
-        Assert.False(Play.Shown(scene.StationPanel));
+        Assert.False(Host.Shown(scene.StationPanel));
         Assert.False(elevator.GetComponent<BoxCollider2D>().enabled);
         Assert.True(scene.Drill.transform.position.y < elevator.transform.position.y + 0.5f);
     }
@@ -224,9 +224,9 @@ public class JobTests
         float flash = 0f;
         Play.Until(() =>
         {
-            if (Play.Shown(scene.StationPanel)) Host.Click("ProceedButton");
+            if (Host.Shown(scene.StationPanel)) Host.Click("ProceedButton");
             flash = Mathf.Max(flash, scene.Flash.alpha);
-            return Play.Shown(scene.VictoryPanel);
+            return Host.Shown(scene.VictoryPanel);
         }, 12000);
         Assert.Matches(@"^// time: \d\d:\d\d$", scene.VictoryTime.text);
         Assert.Equal($"// blocks broken: {scene.Resolve<RunTimer>().DestroyedBlocksCount}", scene.VictoryBlocks.text);
@@ -253,7 +253,7 @@ public class JobTests
         var fresh = GameScene.Current;
         Host.Frames(40);
         Assert.Equal(("0 g", 0f), (fresh.GoldText.text, fresh.Cover.alpha));
-        Assert.True(Play.Shown(fresh.BriefingPanel));
+        Assert.True(Host.Shown(fresh.BriefingPanel));
         Play.Briefing();
         Host.Frames(1);
         fresh.Spark.Consume(1000f);

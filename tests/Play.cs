@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using _Scripts.UI;
 using UnityEngine;
 using Xunit;
 
@@ -36,13 +35,11 @@ static class Play
         AudioSource.Heard.Clear();
     }
 
-    public static bool Shown(SlidingPanelView panel) => panel.gameObject.activeInHierarchy && panel.GetComponent<CanvasGroup>().alpha > 0f;
-
     /// <summary>Drills from the start until the first station's panel is open.</summary>
     public static GameScene ToFirstStation()
     {
         var scene = Begin();
-        Until(() => Shown(scene.StationPanel));
+        Until(() => Host.Shown(scene.StationPanel));
         return scene;
     }
 
