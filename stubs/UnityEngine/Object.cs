@@ -82,7 +82,7 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             foreach (var c in components)
-                if (c is T t && !c.destroyed) return t;
+                if (c is T t) return t;
             return default;
         }
 
@@ -107,7 +107,7 @@ namespace UnityEngine
         {
             if (!includeInactive && !go.activeInHierarchy) return;
             foreach (var c in go.components)
-                if (c is T t && !c.destroyed) list.Add(t);
+                if (c is T t) list.Add(t);
             foreach (var child in go.transform.children)
                 Collect(child.gameObject, list, includeInactive);
         }

@@ -163,7 +163,7 @@ namespace VContainer.Unity
             var instance = Cloner.Clone(prefab, parent, position, rotation, false);
             var go = instance is Component c ? c.gameObject : (GameObject)instance;
             foreach (var mb in go.GetComponentsInChildren<MonoBehaviour>(true)) resolver.Inject(mb);
-            PlayerLoop.GoLive(go);
+            PlayerLoop.Sync(go);
             return (T)instance;
         }
 
