@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of JOBS.md, played through the example's scene and frame loop.</summary>
+/// <summary>One test for each job the game does (Job01 to Job16; the tween helpers in TweenHelperTests), played through the example's scene and frame loop.</summary>
 public class JobTests
 {
     [Fact]
@@ -262,9 +262,12 @@ public class JobTests
         Play.Until(() => GameScene.Current != fresh, 60);
         Host.Frames(1);
         AudioSource.Heard.Clear();
-        Play.Briefing();
-        Assert.DoesNotContain("Wind", AudioSource.Heard);
-        Host.Frames(1);
+        for (int i = 0; i < 3; i++)
+        {
+            Host.Click("BriefingButton");
+            Host.Frames(40);
+        }
+        Assert.Equal(1, AudioSource.Heard.Count(n => n == "Wind"));
         Assert.Equal(2, GameScene.Current.Ambience.Count(a => a.isPlaying));
     }
 
@@ -324,7 +327,10 @@ public class JobTests
         }
         Assert.True(Play.Heard("LegStep") && Play.Heard("LegMove"));
         var foot = Play.Get<Transform>(legs[0], "_ikTarget").position;
-        Assert.Contains(Play.Blocks(), b => (b.GetComponent<BoxCollider2D>().ClosestPoint(foot) - (Vector2)foot).magnitude < 0.01f);
+        bool Holds(Block b, Vector2 p) => (b.GetComponent<BoxCollider2D>().ClosestPoint(p) - p).magnitude < 0.001f;
+        var nudged = new[] { new Vector2(0.01f, 0f), new Vector2(-0.01f, 0f), new Vector2(0f, 0.01f), new Vector2(0f, -0.01f) }.Select(d => (Vector2)foot + d);
+        Assert.Contains(Play.Blocks(), b => Holds(b, foot));
+        Assert.DoesNotContain(Play.Blocks(), b => nudged.All(p => Holds(b, p)));
     }
 
     [Fact]

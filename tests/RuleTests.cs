@@ -151,11 +151,11 @@ public class RuleTests
         Action count = () => begun++;
         MissionBriefingView.OnBriefingCompleted += count;
         Host.Click("BriefingButton");
-        Host.Frames(5);
-        Host.Click("BriefingButton");
+        Host.Frames(20);
         Host.Press("enter");
+        Host.Click("BriefingButton");
         Host.Frames(40);
-        Assert.Equal("// spark", scene.BriefingHeader.text);
+        Assert.Equal(("// spark", "-> next"), (scene.BriefingHeader.text, scene.BriefingLabel.text));
         Host.Press("space");
         Host.Frames(40);
         Host.Press("enter");

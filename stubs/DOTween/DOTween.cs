@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InSine, OutSine, InQuad, OutQuad, InCubic, OutCubic, InQuart, OutQuart, InExpo, OutExpo, OutBack }
+    public enum Ease { Linear, InSine, OutSine, InQuad, OutQuad, OutCubic, InQuart, OutQuart, InExpo, OutExpo, OutBack }
 
     public delegate void TweenCallback();
     public delegate T DOGetter<out T>();
@@ -163,7 +163,6 @@ namespace DG.Tweening
                 Ease.OutSine => MathF.Sin(t * MathF.PI / 2f),
                 Ease.InQuad => t * t,
                 Ease.OutQuad => 1f - (1f - t) * (1f - t),
-                Ease.InCubic => t * t * t,
                 Ease.OutCubic => 1f - MathF.Pow(1f - t, 3f),
                 Ease.InQuart => t * t * t * t,
                 Ease.OutQuart => 1f - MathF.Pow(1f - t, 4f),

@@ -1,6 +1,6 @@
-// Stand-in for Unity's UI package (UnityEngine.UI and EventSystems): no registry serves it. Canvases,
-// canvas groups and graphics hold their values; RectTransformUtility does the rectangle maths; a
-// Button clicks through pointer events only while active and interactable.
+// Stand-in for Unity's UI package (UnityEngine.UI, EventSystems and Events): no registry serves
+// it. Canvases, canvas groups and graphics hold their values; RectTransformUtility does the
+// rectangle maths; a Button clicks through pointer events only while active and interactable.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -98,7 +98,7 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
         public InputButton button;
     }
 

@@ -26,7 +26,6 @@ namespace UnityEngine
 
         public int positionCount
         {
-            get => positions.Length;
             set => System.Array.Resize(ref positions, value);
         }
 
@@ -53,8 +52,8 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public Color colorMin, colorMax;
-            public MinMaxGradient(Color min, Color max) => (colorMin, colorMax) = (min, max);
+            public Color colorMin;
+            public MinMaxGradient(Color min, Color max) => colorMin = min;
         }
     }
 

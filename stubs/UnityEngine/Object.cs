@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && this == null;
         public override int GetHashCode() => base.GetHashCode();
 
@@ -27,8 +26,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloner.Clone(original, null, position, rotation, true);
-
-        public static void Destroy(Object obj) => PlayerLoop.destroyQueue.Add(obj);
     }
 
     public class ScriptableObject : Object
@@ -189,7 +186,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message, Object context = null) => Console.WriteLine("Warning: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }
