@@ -30,7 +30,7 @@ public class GameScene
     public Camera Camera;
     public CinemachineImpulseSource Impulses;
     public GameLifetimeScope Scope;
-    public TMP_Text GoldText, BriefingHeader, BriefingBody, BriefingLabel, StationGold, VictoryTime, VictoryBlocks;
+    public TMP_Text GoldText, DepthText, BriefingHeader, BriefingBody, BriefingLabel, StationGold, VictoryTime, VictoryBlocks;
     public Slider DepthSlider, SparkSlider;
     public CanvasGroup Cover, Flash;
     public SlidingPanelView BriefingPanel, StationPanel, DefeatPanel, VictoryPanel;
@@ -238,7 +238,7 @@ public class GameScene
         Set(Set(GoldText.gameObject.AddComponent<GoldView>(), "_goldText", GoldText), "_format", "{0} g");
         var depthView = Ui("DepthView", ui).AddComponent<DepthView>();
         DepthSlider = Ui("DepthSlider", depthView.transform).AddComponent<Slider>();
-        Set(Set(depthView, "_depthText", Text<TextMeshProUGUI>("DepthText", depthView.transform)), "_progressSlider", DepthSlider);
+        Set(Set(depthView, "_depthText", DepthText = Text<TextMeshProUGUI>("DepthText", depthView.transform)), "_progressSlider", DepthSlider);
         SparkSlider = Ui("SparkSlider", ui).AddComponent<Slider>();
         Set(SparkSlider.gameObject.AddComponent<SparkView>(), "_chargeSlider", SparkSlider);
         Flash = Ui("ScreenFlash", ui, 1920f, 1080f).AddComponent<CanvasGroup>();

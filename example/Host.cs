@@ -66,7 +66,7 @@ public static class Host
         var s = GameScene.Current;
         var text = new StringBuilder();
         var drill = s.Drill.transform.position;
-        text.AppendLine($"time {Time.time:0.00}s  drill ({drill.x:0.00}, {drill.y:0.00})  depth {s.Depth.CurrentDepth} m  gold \"{s.GoldText.text}\"  " +
+        text.AppendLine($"time {Time.time:0.00}s  drill ({drill.x:0.00}, {drill.y:0.00})  depth \"{s.DepthText.text}\"  gold \"{s.GoldText.text}\"  " +
                         $"depth bar {s.DepthSlider.value:0.00}  spark bar {s.SparkSlider.value:0.00}  cover {s.Cover.alpha:0.00}  flash {s.Flash.alpha:0.00}");
         text.AppendLine($"background {s.Camera.backgroundColor}");
         if (Shown(s.BriefingPanel))

@@ -31,6 +31,7 @@ public class DepthView : MonoBehaviour
 
     private void UpdateView(int depth, int targetDepth)
     {
+        _depthText.text = depth.ToString();
         // Progress is a fraction of the target, clamped to 0..1. For example, 150 of 100 gives 1.
         _progressSlider.value = Mathf.Clamp01((float)depth / targetDepth);
     }

@@ -127,6 +127,7 @@ public class JobTests
         Host.Frames(1);
         Assert.Equal(41, scene.Depth.CurrentDepth);
         Assert.Equal(0.41f, scene.DepthSlider.value, 3);
+        Assert.Equal("41", scene.DepthText.text);
         Host.Frames(150);
         var expected = Color.Lerp(new Color(0.35f, 0.25f, 0.15f), new Color(0.45f, 0.15f, 0.05f), 0.82f);
         Assert.Equal(expected.r, scene.Camera.backgroundColor.r, 2);

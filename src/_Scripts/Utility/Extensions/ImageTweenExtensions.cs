@@ -26,7 +26,8 @@ namespace _Scripts.Utility.Extensions
             
             // Fades from whatever alpha the image has now.
             Tween fadeOutTween = target
-                .DOFade(toAlpha, time);
+                .DOFade(toAlpha, time)
+                .SetEase(ease);
 
             return fadeOutTween;
         }
