@@ -254,8 +254,8 @@ public class BlockGenerator : MonoBehaviour
         if (_stationSpawnRows.Count == 0 || rowY > _stationSpawnRows.Peek())
             return;
 
-        int stationCenterRow = _stationSpawnRows.Dequeue();
-        CreateStationBand(stationCenterRow, true);
+        int stationStartRow = _stationSpawnRows.Dequeue();
+        CreateStationBand(stationStartRow, true);
     }
 
     private void CreateStationBand(int startRowY, bool hasElevator)
