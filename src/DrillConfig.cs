@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[CreateAssetMenuAttribute(fileName = "DrillConfig", menuName = "Game/Drill Config")]
+[CreateAssetMenu(fileName = "DrillConfig", menuName = "Game/Drill Config")]
 public class DrillConfig : ScriptableObject
 {
     [field: SerializeField] public float MoveSpeed { get; private set; } = 8f;

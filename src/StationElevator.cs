@@ -53,7 +53,7 @@ public class StationElevator : MonoBehaviour
         // at a fixed speed.
         if (_isDocked)
         {
-            var dockTarget = (Vector3)transform.position + (Vector3)_dockOffset;
+            var dockTarget = transform.position + (Vector3)_dockOffset;
             _drill.transform.position = Vector3.MoveTowards(
                 _drill.transform.position,   
                 dockTarget,
