@@ -13,11 +13,9 @@ namespace _Scripts.Utility.Extensions
             // A fade-in always begins from alpha 0, even on an image that is already visible.
             target.SetVisible(false);
             
-            Tween fadeInTween = target
+            return target
                 .DOFade(toAlpha, time)
                 .SetEase(ease);
-
-            return fadeInTween;
         }
 
         public static Tween DoFadeOut(this Image target, float toAlpha = 0f, float time = 0.5f, Ease ease = Ease.OutSine)
@@ -25,11 +23,9 @@ namespace _Scripts.Utility.Extensions
             target.DOKill(true);
             
             // Fades from whatever alpha the image has now.
-            Tween fadeOutTween = target
+            return target
                 .DOFade(toAlpha, time)
                 .SetEase(ease);
-
-            return fadeOutTween;
         }
     }
 }
