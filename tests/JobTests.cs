@@ -1,8 +1,6 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using _Scripts.Configs;
 using _Scripts.Managers;
-using _Scripts.UI;
 using Data_transfer;
 using UnityEngine;
 using UnityEngine.EventSystems;
